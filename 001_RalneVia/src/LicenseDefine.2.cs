@@ -149,4 +149,24 @@ namespace RalneVia
         PROMOTE = 2,
         MCRUSE = 3
     }
+
+    /// <summary>
+    /// TcpRequestReply の処理結果 (値は Error の同じ意味のコード)
+    /// </summary>
+    public enum RESULT
+    {
+        OK = (int)Error.OK,
+        ERROR_USING = (int)Error.INITIALIZE_ERR,
+        ERROR_CONNECT = (int)Error.COMMUNICATION_CONNECT_ERR,
+        ERROR_CONNECT_TIMEOUT = (int)Error.TIMEOUT_ERR,
+        ERROR_CONNECT_CANCEL = (int)Error.DETECTED_COMPULSION_INTERRUPTION_ERR,
+        ERROR_SENDDATA = (int)Error.COMMUNICATION_SEND_ERR,
+        ERROR_SENDDATA_TIMEOUT = (int)Error.TIMEOUT_ERR,
+        ERROR_SENDDATA_CANCEL = (int)Error.DETECTED_COMPULSION_INTERRUPTION_ERR,
+        ERROR_RECVDATA = (int)Error.COMMUNICATION_RECV_ERR,
+        ERROR_RECVDATA_TIMEOUT = (int)Error.TIMEOUT_ERR,
+        ERROR_RECVDATA_CANCEL = (int)Error.DETECTED_COMPULSION_INTERRUPTION_ERR,
+        ERROR_RECVDATE_MEMORY = (int)Error.MEMORY_ALLOC_ERR,
+        ERROR_ENCODING = (int)Error.STRING_CONVERT_ERR,
+    }
 }

@@ -1,5 +1,5 @@
 using RalneVia;
-using Talsaro.Utility.Log;
+using Miranda.Utility.Log;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
