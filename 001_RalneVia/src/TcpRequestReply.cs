@@ -155,11 +155,11 @@ namespace RalneVia
 						switch (result)
 						{
 							case 0:
-								retValue = (int)RESULT.ERROR_CONNECT_TIMEOUT;
+								retValue = (int)RESULT.ERROR_CONNECT_CANCEL;
 								break;
 							case (int)WaitHandle.WaitTimeout:
 								client.Close();
-								retValue = (int)RESULT.ERROR_CONNECT_CANCEL;
+								retValue = (int)RESULT.ERROR_CONNECT_TIMEOUT;
 								break;
 						}
 					}
@@ -259,7 +259,7 @@ namespace RalneVia
 
 			if (!initialized || !connected)
 			{
-				retValue = (int)RESULT.ERROR_USING;
+				return (int)RESULT.ERROR_USING;
 			}
 
 			cmdStr = "Type: Request\r\n";
@@ -272,7 +272,7 @@ namespace RalneVia
 
 			if (retValue == (int)RESULT.OK)
 			{
-				AsyncSend (sendData);
+				retValue = AsyncSend (sendData);
 			}
 
 			return retValue;
@@ -291,7 +291,7 @@ namespace RalneVia
 
 			if (!initialized || !connected)
 			{
-				retValue = (int)RESULT.ERROR_USING;
+				return (int)RESULT.ERROR_USING;
 			}
 
 			cmdStr = "Type: Reply\r\n";
@@ -305,7 +305,7 @@ namespace RalneVia
 
 			if (retValue == (int)RESULT.OK)
 			{
-				AsyncSend (sendData);
+				retValue = AsyncSend (sendData);
 			}
 
 			return retValue;
@@ -342,10 +342,10 @@ namespace RalneVia
 					switch (result)
 					{
 						case 0:	//0
-							retValue = (int)RESULT.ERROR_SENDDATA_TIMEOUT;
+							retValue = (int)RESULT.ERROR_SENDDATA_CANCEL;
 							break;
 						case (int)WaitHandle.WaitTimeout:	//258
-							retValue = (int)RESULT.ERROR_SENDDATA_CANCEL;
+							retValue = (int)RESULT.ERROR_SENDDATA_TIMEOUT;
 							break;
 					}
 				}
@@ -516,10 +516,10 @@ namespace RalneVia
 						switch (result)
 						{
 							case 0:	//0
-								retValue = (int)RESULT.ERROR_RECVDATA_TIMEOUT;
+								retValue = (int)RESULT.ERROR_RECVDATA_CANCEL;
 								break;
 							case (int)WaitHandle.WaitTimeout:	//258
-								retValue = (int)RESULT.ERROR_RECVDATA_CANCEL;
+								retValue = (int)RESULT.ERROR_RECVDATA_TIMEOUT;
 								break;
 						}
 					}

@@ -259,5 +259,28 @@ namespace Security.Tests
             client.Close();
             listener.Stop();
         }
+
+        [Fact]
+        public void UnconnectedTimedOutAndCancelledTransfersReportTheirOwnErrors()
+        {
+            ManualResetEvent none = null;
+            Assert.Equal((int)RESULT.ERROR_USING, new TcpRequestReply().SendRequest("Command: Quit\r\n"));
+
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            ManualResetEvent cancel = new ManualResetEvent(false);
+            TcpRequestReply client = new TcpRequestReply();
+            client.InitializeClient(IPAddress.Loopback.ToString(), ((IPEndPoint)listener.LocalEndpoint).Port, ref cancel, 5000, 5000, 200);
+            Assert.Equal(0, client.ConnectService());
+            TcpClient accepted = listener.AcceptTcpClient();
+
+            string[] line = null;
+            Assert.Equal((int)RESULT.ERROR_RECVDATA_TIMEOUT, client.RecvData(ref line));
+            cancel.Set();
+            Assert.Equal((int)RESULT.ERROR_SENDDATA_CANCEL, client.SendRequest("Command: Quit\r\n"));
+            client.Close();
+            accepted.Close();
+            listener.Stop();
+        }
     }
 }
