@@ -61,7 +61,8 @@ namespace Miranda.Utility.Log
 
         private static void Rotate()
         {
-            if (!File.Exists(logFilePath) || new FileInfo(logFilePath).Length < maxFileSize)
+            FileInfo logFile = new FileInfo(logFilePath);
+            if (!logFile.Exists || logFile.Length < maxFileSize)
             {
                 return;
             }

@@ -40,7 +40,7 @@ namespace PRIRORIOLicenseManager
             {
                 return;
             }
-            foreach (ProductIdInfo productIdInfo in productIdInfos.Where(x => ((ProductIdInfo)x).ProductInfo != null))
+            foreach (ProductIdInfo productIdInfo in productIdInfos.Cast<ProductIdInfo>().Where(x => x.ProductInfo != null))
             {
                 string registFilePath = Path.Combine(xmlFolderPath, string.Format(LicenseDefine.RegistFileFormatName, productIdInfo.ProductInfo.ProductId));
                 RegistInfo registInfo = XmlUtil.ReadXml(registFilePath, typeof(RegistInfo)) as RegistInfo;
