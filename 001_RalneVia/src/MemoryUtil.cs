@@ -21,28 +21,31 @@ namespace RalneVia
 
         private static long GetOSAvailableMemorySize()
         {
-            PerformanceCounter memory = new PerformanceCounter()
+            using (PerformanceCounter memory = new PerformanceCounter()
             {
                 CategoryName = "Memory",
                 CounterName = "Available MBytes"
-            };
+            })
+            {
+                // The first NextValue on a new counter for this raw counter type returns the current
+                // value; the counter is created on every call and disposed after it.
+                float availMBytes = memory.NextValue();
 
-            // The first NextValue on a new counter for this raw counter type returns the current
-            // value; the counter is created on every call and never disposed.
-            float availMBytes = memory.NextValue();
-
-            return (long)availMBytes;
+                return (long)availMBytes;
+            }
         }
 
         public static long GetProcessPrivateMemorySize()
         {
-            Process proc = Process.GetCurrentProcess();
-            // Refresh is needed so PrivateMemorySize64 reflects current usage rather than a cached
-            // snapshot.
-            proc.Refresh();
+            using (Process proc = Process.GetCurrentProcess())
+            {
+                // Refresh is needed so PrivateMemorySize64 reflects current usage rather than a cached
+                // snapshot.
+                proc.Refresh();
 
-            // Bytes are integer divided down to whole megabytes, so 1.9 MB reports 1.
-            return proc.PrivateMemorySize64 / 1024 / 1024;
+                // Bytes are integer divided down to whole megabytes, so 1.9 MB reports 1.
+                return proc.PrivateMemorySize64 / 1024 / 1024;
+            }
         }
     }
 }

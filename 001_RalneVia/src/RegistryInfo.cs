@@ -105,8 +105,8 @@ namespace RalneVia
                     throw new ArgumentException();
                 }
 
-                // 文字列型
-                if (1 == type)
+                // 文字列型（REG_SZ, REG_EXPAND_SZ）
+                if ((1 == type) || (2 == type))
                 {
                     value = sbValue;
                 }

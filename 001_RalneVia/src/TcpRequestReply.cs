@@ -27,6 +27,8 @@ namespace RalneVia
 		private TcpClient client;
 		private NetworkStream stream;
 		private byte[] recvBuf;
+		private IAsyncResult pendingRecv;	// タイムアウト・キャンセル後も続いている受信
+		private byte[] pendingRecvBuf;	// その受信先バッファ
 
 		private int connectTimeout = 30000;	// 接続タイムアウト（ミリ秒）
 		private int sendTimeout = 30000;	// 送信タイムアウト（ミリ秒）
@@ -155,6 +157,7 @@ namespace RalneVia
 						switch (result)
 						{
 							case 0:
+								client.Close();
 								retValue = (int)RESULT.ERROR_CONNECT_CANCEL;
 								break;
 							case (int)WaitHandle.WaitTimeout:
@@ -182,6 +185,7 @@ namespace RalneVia
 				}
 				catch (Exception)
 				{
+					client.Close();
 					retValue = (int)RESULT.ERROR_CONNECT;
 				}
 			}
@@ -224,6 +228,7 @@ namespace RalneVia
 				stream.Close();
 				client.Close();
 				this.recvBuf = null;
+				pendingRecv = null;
 				client = null;
 				stream = null;
 				connected = false;
@@ -242,6 +247,7 @@ namespace RalneVia
 				this.client = null;
 				stream = null;
 				this.recvBuf = null;
+				pendingRecv = null;
 				connected = false;
 			}
 		}
@@ -497,7 +503,17 @@ namespace RalneVia
 			{
 				try
 				{
-					aresult = stream.BeginRead (recvByte, 0, recvByte.Length, null, null);
+					if (pendingRecv != null)
+					{
+						// 前回タイムアウト・キャンセルした受信を引き継ぐ.
+						aresult = pendingRecv;
+						recvByte = pendingRecvBuf;
+						pendingRecv = null;
+					}
+					else
+					{
+						aresult = stream.BeginRead (recvByte, 0, recvByte.Length, null, null);
+					}
 				}
 				catch (Exception)
 				{
@@ -521,6 +537,12 @@ namespace RalneVia
 							case (int)WaitHandle.WaitTimeout:	//258
 								retValue = (int)RESULT.ERROR_RECVDATA_TIMEOUT;
 								break;
+						}
+
+						if (retValue != (int)RESULT.OK)
+						{
+							pendingRecv = aresult;
+							pendingRecvBuf = recvByte;
 						}
 					}
 				}

@@ -54,7 +54,7 @@ namespace RalneVia
 		    
 		    foreach (Process proc in procs)
             {
-                if ((proc.Id != myId) || (proc.Id == processId))
+                if ((proc.Id != myId) && (proc.Id == processId))
                 {
                     IntPtr hwnd = Win32.GetWindowHandle(proc, windowTitle);
                     if (IntPtr.Zero != hwnd)

@@ -3,6 +3,7 @@ using System.IO;
 using System.Xml.Serialization;
 using System.Xml;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO.Compression;
 
@@ -721,8 +722,8 @@ namespace RalneVia
 				using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
 				using (DeflateStream ds = new DeflateStream(fs, CompressionMode.Decompress))
 				{
-					//BinaryFormatterを作成
-					BinaryFormatter bf = new BinaryFormatter();
+					//BinaryFormatterを作成（設定ファイルの型だけを許す）
+					BinaryFormatter bf = new BinaryFormatter() { Binder = new SettingTypeBinder() };
 					//バイナリファイルを逆シリアル化する
 					obj = bf.Deserialize(ds);
 				}
@@ -759,6 +760,35 @@ namespace RalneVia
 			catch
 			{
 				return false;
+			}
+		}
+
+		/// <summary>
+		/// このライブラリの設定クラス、文字列・数値とそれらのList・配列以外の型を逆シリアル化させない
+		/// </summary>
+		private sealed class SettingTypeBinder : SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName, true);
+				if (!IsSettingType(type))
+				{
+					throw new SerializationException(typeName);
+				}
+				return type;
+			}
+
+			private static bool IsSettingType(Type type)
+			{
+				if (type.IsArray)
+				{
+					return IsSettingType(type.GetElementType());
+				}
+				if (type.IsGenericType)
+				{
+					return type.GetGenericTypeDefinition() == typeof(List<>) && IsSettingType(type.GetGenericArguments()[0]);
+				}
+				return type.Assembly == typeof(XmlUtil).Assembly || type.IsPrimitive || type == typeof(string);
 			}
 		}
 	}

@@ -301,7 +301,17 @@ namespace PRIRORIOLicenseService
 
             #endregion Wait End Server Process
 
-            DisposeProtectIF();
+            // When the join was skipped the worker may still be serving a request, so the plug-in
+            // is disposed only while no request holds replyManagerEvent.
+            replyManagerEvent.WaitOne();
+            try
+            {
+                DisposeProtectIF();
+            }
+            finally
+            {
+                replyManagerEvent.Set();
+            }
         }
 
         #endregion Function : EndService

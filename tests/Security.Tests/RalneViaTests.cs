@@ -176,6 +176,10 @@ namespace Security.Tests
             string zipPath = Path.Combine(dir, "history.bin");
             Assert.True(XmlUtil.WriteBinZip(zipPath, new List<string> { "a", "b" }));
             Assert.Equal(new[] { "a", "b" }, (List<string>)XmlUtil.ReadBinZip(zipPath));
+            Assert.True(XmlUtil.WriteBinZip(zipPath, new List<RegistInfo> { regist }));
+            Assert.Equal("ST-1234", ((List<RegistInfo>)XmlUtil.ReadBinZip(zipPath)).Single().SerialNo);
+            Assert.True(XmlUtil.WriteBinZip(zipPath, new System.Collections.Hashtable { { "a", 1 } }));
+            Assert.Null(XmlUtil.ReadBinZip(zipPath));
 
             Assert.Null(XmlUtil.ReadXml(Path.Combine(dir, "missing.xml"), typeof(RegistInfo)));
             Assert.Null(XmlUtil.ReadBinZip(Path.Combine(dir, "missing.bin")));
@@ -276,6 +280,9 @@ namespace Security.Tests
 
             string[] line = null;
             Assert.Equal((int)RESULT.ERROR_RECVDATA_TIMEOUT, client.RecvData(ref line));
+            accepted.GetStream().Write(new byte[] { (byte)'A', (byte)':', (byte)'1', 0x0A }, 0, 4);
+            Assert.Equal(0, client.RecvData(ref line));
+            Assert.Equal(new[] { "A", "1" }, line);
             cancel.Set();
             Assert.Equal((int)RESULT.ERROR_SENDDATA_CANCEL, client.SendRequest("Command: Quit\r\n"));
             client.Close();
