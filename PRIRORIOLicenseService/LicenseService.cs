@@ -139,14 +139,14 @@ namespace PRIRORIOLicenseService
 
         #endregion Class member(ProtectKit)
 
-        #region Constractor
+        #region Constructor
 
         public LicenseService()
         {
             InitializeComponent();
         }
 
-        #endregion Constractor
+        #endregion Constructor
 
         #region Event process
 
@@ -230,7 +230,7 @@ namespace PRIRORIOLicenseService
                 TcpRequestReply mngReqRep = new TcpRequestReply();
                 // 30000 ms is passed for each of the client's timeouts. The Quit request uses the
                 // same two-line format, key and value, as client requests.
-                ret = mngReqRep.InitializeClient(IP_ADDRESS, USEPORT, ref endEvent, 30000, 30000, 30000);
+                ret = mngReqRep.InitializeClient(IP_ADDRESS, USEPORT, ref endEvent, LicenseDefine.CONNECT_TIMEOUT, LicenseDefine.SEND_TIMEOUT, LicenseDefine.RECV_TIMEOUT);
 
                 if (ret == 0)
                     ret = mngReqRep.ConnectService();
@@ -251,7 +251,7 @@ namespace PRIRORIOLicenseService
                     }
                     catch (Exception ex)
                     {
-                        ret = 1;
+                        ret = (int)Error.INTERNAL_ERR;
                         LogWriter.Error("EndService exception(Send request)\r\n" + "ErrorInfo=>" + ex.Message + "\r\nStackTrace=>" + ex.StackTrace);
                     }
 
@@ -278,7 +278,7 @@ namespace PRIRORIOLicenseService
                     }
                     catch (Exception ex)
                     {
-                        ret = 1;
+                        ret = (int)Error.INTERNAL_ERR;
                         LogWriter.Error("EndService exception(Receive Reply)\r\n" + "ErrorInfo=>" + ex.Message + "\r\nStackTrace=>" + ex.StackTrace);
                     }
 
@@ -329,7 +329,7 @@ namespace PRIRORIOLicenseService
 
             // A server initialization failure is logged, but the loop still starts accepting
             // connections.
-            ret = replyManager.InitializeServer(ref winEvent, 30000, 30000);
+            ret = replyManager.InitializeServer(ref winEvent, LicenseDefine.SEND_TIMEOUT, LicenseDefine.RECV_TIMEOUT);
 
             if (ret != 0)
             {
@@ -361,7 +361,6 @@ namespace PRIRORIOLicenseService
                 }
 
                 string bodyStr = string.Empty;
-                int rtn = 0;
                 // The static event starts signalled and is released in the finally block. It lets
                 // only one request at a time use the shared replyManager and the loaded plug-in,
                 // including when a request throws.
@@ -444,19 +443,16 @@ namespace PRIRORIOLicenseService
                             }
                             else
                             {
-                                // 24 is the reply code for an unrecognised command name.
-                                ret = 24;
+                                ret = (int)Error.NOT_SUPPORT_COMMAND;
                             }
                         }
                     }
 
                     // The reply always carries the command's result code. Body fields are added
                     // only when that code is 0, and the "End:" line closes every body.
-                    rtn = ret;
-
                     bodyStr += "End: \r\n";
 
-                    ret = replyManager.SendReply(rtn, bodyStr);
+                    ret = replyManager.SendReply(ret, bodyStr);
                 }
                 catch (Exception ex)
                 {
@@ -493,18 +489,18 @@ namespace PRIRORIOLicenseService
                 return ret;
 
             if (cmdStrList == null)
-                return 14;
+                return (int)Error.COMMUNICATION_FORMAT_ERR;
 
             if (2 != cmdStrList.Length)
-                return 14;
+                return (int)Error.COMMUNICATION_FORMAT_ERR;
 
             if (!string.IsNullOrEmpty(cmdStr) && !cmdStr.Equals(cmdStrList[0].Trim()))
-                return 14;
+                return (int)Error.COMMUNICATION_FORMAT_ERR;
 
             if (!string.IsNullOrEmpty(prmStr))
             {
                 if (!prmStr.Equals(cmdStrList[1].Trim()))
-                    ret = 14;
+                    ret = (int)Error.COMMUNICATION_FORMAT_ERR;
             }
 
             return ret;
@@ -527,7 +523,7 @@ namespace PRIRORIOLicenseService
             // here keeps a request from pointing the loader outside the product's folder.
             if (!IsProductIDFileNamePart(productID))
             {
-                ret = 14;
+                ret = (int)Error.COMMUNICATION_FORMAT_ERR;
                 LogWriter.Error("Communication format error (ret={0})", ret.ToString());
                 return ret;
             }
@@ -597,7 +593,7 @@ namespace PRIRORIOLicenseService
                     }
                 }
 
-                if ((Assembly)null == assembly)
+                if (assembly == null)
                 {
                     string libDir = LicenseDefine.GetBinX86FolderPath(productID);
                     // For product ID "01" this loads "if01.dll" from that product's x86 bin folder
@@ -612,19 +608,19 @@ namespace PRIRORIOLicenseService
                     {
                         // 10 means the plug-in library file is missing. 20, below, means the type
                         // could not be created from the loaded assembly.
-                        ret = 10;
+                        ret = (int)Error.FILE_LOAD_ERR;
                         LogWriter.Error("File load error (file={0})", dllPath);
                     }
                 }
 
-                if (ret == 0 && (Assembly)null != assembly)
+                if (ret == 0 && assembly != null)
                 {
                     string typeName = string.Format(PKIF_INSTANCE_TYPENAME, productID);
                     protectKitIF = assembly.CreateInstance(typeName);
 
                     if (protectKitIF == null)
                     {
-                        ret = 20;
+                        ret = (int)Error.INITIALIZE_ERR;
                         LogWriter.Error("Protect initialize error (TypeName={0})", typeName);
                     }
                 }
@@ -640,7 +636,7 @@ namespace PRIRORIOLicenseService
             catch (Exception ex)
             {
                 LogWriter.Error("Load dynamic dll exception\r\n" + "ErrorInfo=>" + ex.Message + "\r\nStackTrace=>" + ex.StackTrace);
-                ret = 1;
+                ret = (int)Error.INTERNAL_ERR;
             }
 
             return ret;
@@ -666,7 +662,7 @@ namespace PRIRORIOLicenseService
 
                 if (PK_INIT_OTHER_ERR == ret)
                 {
-                    ret = 1015;
+                    ret = (int)Error.PK_INITIALIZE_ERR;
                     LogWriter.Error("Protect initialize error (ifDll={0}, infoDll={1})", ifDll, infoDll);
                 }
                 else if (PK_INIT_DDSCM_ERR <= ret && PK_INIT_INFOFILE_ERR >= ret)
@@ -677,7 +673,7 @@ namespace PRIRORIOLicenseService
             catch (Exception ex)
             {
                 LogWriter.Error("Initialize I/F exception\r\n" + "ErrorInfo=>" + ex.Message + "\r\nStackTrace=>" + ex.StackTrace);
-                ret = 1;
+                ret = (int)Error.INTERNAL_ERR;
             }
 
             return ret;
@@ -730,7 +726,7 @@ namespace PRIRORIOLicenseService
 
             if (!int.TryParse(cmdStrList[1].Trim(), out expiration))
             {
-                ret = 14;
+                ret = (int)Error.COMMUNICATION_FORMAT_ERR;
                 LogWriter.Error("Communication format error (ret={0})", ret.ToString());
                 return ret;
             }
@@ -747,7 +743,7 @@ namespace PRIRORIOLicenseService
             }
             else
             {
-                ret = 14;
+                ret = (int)Error.COMMUNICATION_FORMAT_ERR;
                 LogWriter.Error("Communication format error (ret={0})", ret.ToString());
                 return ret;
             }
@@ -776,9 +772,9 @@ namespace PRIRORIOLicenseService
                     if (string.IsNullOrEmpty(pcID))
                     {
                         if (expiration == 0)
-                            ret = 1011;
+                            ret = (int)Error.PK_GET_PCID_ERR;
                         else
-                            ret = 1012;
+                            ret = (int)Error.PK_GET_NEXTPCID_ERR;
 
                         LogWriter.Error("Get PcID error (ret={0})", ret.ToString());
                     }
@@ -789,14 +785,14 @@ namespace PRIRORIOLicenseService
                 }
                 else
                 {
-                    ret = 1;
+                    ret = (int)Error.INTERNAL_ERR;
                     LogWriter.Error("No I/F error (ret={0})", ret.ToString());
                 }
             }
             catch (Exception ex)
             {
                 LogWriter.Error("Get PcID exception\r\n" + "ErrorInfo=>" + ex.Message + "\r\nStackTrace=>" + ex.StackTrace);
-                ret = 1;
+                ret = (int)Error.INTERNAL_ERR;
             }
 
             return ret;
@@ -809,7 +805,7 @@ namespace PRIRORIOLicenseService
             string productID = string.Empty;
             int expiration = 0;
             string type = string.Empty;
-            string lincenseCode = string.Empty;
+            string licenseCode = string.Empty;
 
             ret = RecvAndCheckData(replyManager, ref cmdStrList, "ProductID", string.Empty);
 
@@ -831,7 +827,7 @@ namespace PRIRORIOLicenseService
 
             if (!int.TryParse(cmdStrList[1].Trim(), out expiration))
             {
-                ret = 14;
+                ret = (int)Error.COMMUNICATION_FORMAT_ERR;
                 LogWriter.Error("Communication format error (ret={0})", ret.ToString());
                 return ret;
             }
@@ -848,7 +844,7 @@ namespace PRIRORIOLicenseService
             }
             else
             {
-                ret = 14;
+                ret = (int)Error.COMMUNICATION_FORMAT_ERR;
                 LogWriter.Error("Communication format error (ret={0})", ret.ToString());
                 return ret;
             }
@@ -861,7 +857,7 @@ namespace PRIRORIOLicenseService
                 return ret;
             }
 
-            lincenseCode = cmdStrList[1].Trim();
+            licenseCode = cmdStrList[1].Trim();
 
             // The license code is logged as asterisks so the code itself never reaches the log
             // file.
@@ -880,7 +876,7 @@ namespace PRIRORIOLicenseService
                 if (protectKitIF != null)
                 {
                     Type t = protectKitIF.GetType();
-                    object response = t.GetMethod(type, new Type[] { typeof(string) }).Invoke(protectKitIF, new object[] { lincenseCode });
+                    object response = t.GetMethod(type, new Type[] { typeof(string) }).Invoke(protectKitIF, new object[] { licenseCode });
 
                     // A rejected code gives 1013 for the current password and 1014 for the next.
                     // After it is accepted, Finish must also succeed, otherwise the result is
@@ -888,9 +884,9 @@ namespace PRIRORIOLicenseService
                     if (!(bool)response)
                     {
                         if (expiration == 0)
-                            ret = 1013;
+                            ret = (int)Error.PK_SET_PASSWORD_ERR;
                         else
-                            ret = 1014;
+                            ret = (int)Error.PK_SET_NEXTPASSWORD_ERR;
 
                         LogWriter.Error("Set LicenseCode error (ret={0})", ret.ToString());
                     }
@@ -900,7 +896,7 @@ namespace PRIRORIOLicenseService
 
                         if (!(bool)response)
                         {
-                            ret = 1016;
+                            ret = (int)Error.PK_FINISH_ERR;
                             LogWriter.Error("Set LicenseCode error (ret={0})", ret.ToString());
                         }
                         else
@@ -911,14 +907,14 @@ namespace PRIRORIOLicenseService
                 }
                 else
                 {
-                    ret = 1;
+                    ret = (int)Error.INTERNAL_ERR;
                     LogWriter.Error("No I/F error (ret={0})", ret.ToString());
                 }
             }
             catch (Exception ex)
             {
                 LogWriter.Error("Set LicenseCode exception\r\n" + "ErrorInfo=>" + ex.Message + "\r\nStackTrace=>" + ex.StackTrace);
-                ret = 1;
+                ret = (int)Error.INTERNAL_ERR;
             }
 
             return ret;
@@ -946,7 +942,7 @@ namespace PRIRORIOLicenseService
 
             if (!IsProductIDFileNamePart(productID))
             {
-                ret = 14;
+                ret = (int)Error.COMMUNICATION_FORMAT_ERR;
                 LogWriter.Error("Communication format error (ret={0})", ret.ToString());
                 return ret;
             }
@@ -961,7 +957,7 @@ namespace PRIRORIOLicenseService
             // untouched.
             if (!File.Exists(productInfoBaseDll))
             {
-                ret = 1005;
+                ret = (int)Error.PK_INFOFILE_ERR;
                 LogWriter.Error("Release LicenseCode error (ret={0})", ret.ToString());
                 return ret;
             }
@@ -974,7 +970,7 @@ namespace PRIRORIOLicenseService
             catch (Exception ex)
             {
                 LogWriter.Error("Release LicenseCode exception\r\n" + "ErrorInfo=>" + ex.Message + "\r\nStackTrace=>" + ex.StackTrace);
-                ret = 1;
+                ret = (int)Error.INTERNAL_ERR;
             }
 
             // Clearing after the file copy makes the next request load the restored info file
@@ -1036,14 +1032,14 @@ namespace PRIRORIOLicenseService
                 }
                 else
                 {
-                    ret = 1;
+                    ret = (int)Error.INTERNAL_ERR;
                     LogWriter.Error("No I/F error (ret={0})", ret.ToString());
                 }
             }
             catch (Exception ex)
             {
                 LogWriter.Error("Get LicenseStatus exception\r\n" + "ErrorInfo=>" + ex.Message + "\r\nStackTrace=>" + ex.StackTrace);
-                ret = 1;
+                ret = (int)Error.INTERNAL_ERR;
             }
 
             return ret;
@@ -1085,7 +1081,7 @@ namespace PRIRORIOLicenseService
 
                     if (!(bool)response)
                     {
-                        ret = 1016;
+                        ret = (int)Error.PK_FINISH_ERR;
                         LogWriter.Error("Update ProtectInfo error (ret={0})", ret.ToString());
                     }
 
@@ -1093,14 +1089,14 @@ namespace PRIRORIOLicenseService
                 }
                 else
                 {
-                    ret = 1;
+                    ret = (int)Error.INTERNAL_ERR;
                     LogWriter.Error("No I/F error (ret={0})", ret.ToString());
                 }
             }
             catch (Exception ex)
             {
                 LogWriter.Error("Update ProtectInfo exception\r\n" + "ErrorInfo=>" + ex.Message + "\r\nStackTrace=>" + ex.StackTrace);
-                ret = 1;
+                ret = (int)Error.INTERNAL_ERR;
             }
 
             // Finish succeeded, so the cached assembly and instance are dropped. Later requests
@@ -1112,11 +1108,11 @@ namespace PRIRORIOLicenseService
         }
 
         /// <summary>
-        /// Remove in current productID infomation from the list of infomation that has held.
+        /// Remove in current productID information from the list of information that has held.
         /// </summary>
         private void ClearProtectKitInfo()
         {
-            //Remove in current productID infomation from the list
+            //Remove in current productID information from the list
             for (int i = 0; i < instanceInfo.Count; i++)
             {
                 if (instanceInfo[i].ProductID.Equals(currentProductID))
@@ -1168,14 +1164,14 @@ namespace PRIRORIOLicenseService
                 }
                 else
                 {
-                    ret = 1;
+                    ret = (int)Error.INTERNAL_ERR;
                     LogWriter.Error("No I/F error (ret={0})", ret.ToString());
                 }
             }
             catch (Exception ex)
             {
                 LogWriter.Error("Check Extended exception\r\n" + "ErrorInfo=>" + ex.Message + "\r\nStackTrace=>" + ex.StackTrace);
-                ret = 1;
+                ret = (int)Error.INTERNAL_ERR;
             }
 
             return ret;
