@@ -23,9 +23,9 @@ namespace LanriVia
 
             // The service receives the flag as "1" or "0".
             if (expiration)
-                prmData.Add("Expiration", (1).ToString());
+                prmData.Add("Expiration", "1");
             else
-                prmData.Add("Expiration", (0).ToString());
+                prmData.Add("Expiration", "0");
 
             int result = SendCommand(productID, "GetPcInfo", prmData, ref replyData);
             // pcInfo is only assigned when the service sent a PcID line; otherwise the caller's
@@ -42,9 +42,9 @@ namespace LanriVia
             List<string> replyData = new List<string>();
 
             if (expiration)
-                prmData.Add("Expiration", (1).ToString());
+                prmData.Add("Expiration", "1");
             else
-                prmData.Add("Expiration", (0).ToString());
+                prmData.Add("Expiration", "0");
             prmData.Add("LicenseCode", licenseCode);
 
             return SendCommand(productID, "SetLicenseCode", prmData, ref replyData);
@@ -149,14 +149,13 @@ namespace LanriVia
             TcpRequestReply tcpRequestReply = new TcpRequestReply();
 
             // Each call opens its own connection to the local service and closes it before
-            // returning; the three 30000 arguments are passed to InitializeClient, whose meaning
-            // is defined there.
+            // returning, with LicenseDefine's connect, send and receive timeouts.
             result = tcpRequestReply.InitializeClient(
                                               LicenseServiceIF.IP_ADDRESS, LicenseServiceIF.USEPORT, 
                                               ref requestEvent, 
-                                              30000,
-                                              30000,
-                                              30000);
+                                              LicenseDefine.CONNECT_TIMEOUT,
+                                              LicenseDefine.SEND_TIMEOUT,
+                                              LicenseDefine.RECV_TIMEOUT);
             // The client has not connected yet here, so returning without Close is the path taken
             // when setup fails.
             if (result != (int)PRIRORIOLicense.MCRLC_R.Normal)
@@ -190,7 +189,7 @@ namespace LanriVia
             catch(Exception)
             {
                 // Any exception while building or sending the request becomes result 1.
-                result = 1;
+                result = (int)Error.INTERNAL_ERR;
             }
 
             if (result != (int)PRIRORIOLicense.MCRLC_R.Normal)
@@ -287,7 +286,7 @@ namespace LanriVia
             {
                 // Any exception while receiving becomes result 1; the finally block closes the
                 // connection on every path, including the early returns above.
-                result = 1;
+                result = (int)Error.INTERNAL_ERR;
             }
             finally
             {
