@@ -41,7 +41,7 @@ namespace PRIRORIOLicenseManager
                 info.AppendLine(String.Format("({0}){1} : {2}", i + 1, Properties.Resources.SerialNo, regInfo.SerialNo));
                 // Append without a newline, so the code that follows lands on the same numbered
                 // line, e.g. "(1)" plus the code label.
-                info.Append(String.Format($"({i + 1})"));
+                info.Append($"({i + 1})");
 
                 // UTF-8 bytes as Base64, e.g. "AB" becomes "QUI=".
                 string encodedTxt = Convert.ToBase64String(Encoding.UTF8.GetBytes(regInfo.LicenseCode));
@@ -83,7 +83,7 @@ namespace PRIRORIOLicenseManager
                 // A failed delete is only logged, and the success message still follows.
                 try
                 {
-                    File.Delete(Path.Combine(LicenseDefine.GetXmlFolderPath(), string.Format("regist{0}.xml", registInfo.ProductId)));
+                    File.Delete(Path.Combine(LicenseDefine.GetXmlFolderPath(), string.Format(LicenseDefine.RegistFileFormatName, registInfo.ProductId)));
                     FormMain.IsUpdate = true;
                 }
                 catch
