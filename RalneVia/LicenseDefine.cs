@@ -467,12 +467,12 @@ namespace RalneVia
 
         public static string GetEnvPath()
         {
-            string Path = Environment.GetEnvironmentVariable(EnvPath, EnvironmentVariableTarget.Process);
-            if (string.IsNullOrEmpty(Path))
+            string path = Environment.GetEnvironmentVariable(EnvPath, EnvironmentVariableTarget.Process);
+            if (string.IsNullOrEmpty(path))
             {
-                Path = String.Empty;
+                path = String.Empty;
             }
-            return Path;
+            return path;
         }
 
 

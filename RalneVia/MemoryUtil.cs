@@ -29,9 +29,7 @@ namespace RalneVia
             {
                 // The first NextValue on a new counter for this raw counter type returns the current
                 // value; the counter is created on every call and disposed after it.
-                float availMBytes = memory.NextValue();
-
-                return (long)availMBytes;
+                return (long)memory.NextValue();
             }
         }
 

@@ -30,9 +30,9 @@ namespace RalneVia
 		private IAsyncResult pendingRecv;	// タイムアウト・キャンセル後も続いている受信
 		private byte[] pendingRecvBuf;	// その受信先バッファ
 
-		private int connectTimeout = 30000;	// 接続タイムアウト（ミリ秒）
-		private int sendTimeout = 30000;	// 送信タイムアウト（ミリ秒）
-		private int recvTimeout = 30000;	// 受信タイムアウト（ミリ秒）
+		private int connectTimeout = LicenseDefine.CONNECT_TIMEOUT;	// 接続タイムアウト（ミリ秒）
+		private int sendTimeout = LicenseDefine.SEND_TIMEOUT;	// 送信タイムアウト（ミリ秒）
+		private int recvTimeout = LicenseDefine.RECV_TIMEOUT;	// 受信タイムアウト（ミリ秒）
 
 		private bool connected;	// 接続状態.
 		private bool initialized;	// 初期化状態.

@@ -365,31 +365,31 @@ namespace RalneVia
 	{
 		/// <summary>
 		/// 制約チェックタイプによって以下のように指定します
-		/// ایOSの場合 ： "os"
-		/// ایOSバージョンの場合 ： "os_version"
-		/// ایCPUの場合 ： "cpu"
+		/// ■OSの場合 ： "os"
+		/// ■OSバージョンの場合 ： "os_version"
+		/// ■CPUの場合 ： "cpu"
 		/// </summary>
 		[XmlAttribute("type")]
 		public string Type { get; set; }
 
 		/// <summary>
 		/// 制約チェックタイプによって以下のように指定します
-		/// ایOSの場合 ： "majour" or "minor"
+		/// ■OSの場合 ： "majour" or "minor"
 		/// </summary>
 		[XmlAttribute("item")]
 		public string Item { get; set; }
 
 		/// <summary>
 		/// 制約チェックタイプによって以下のように指定します
-		/// ایOSの場合
+		/// ■OSの場合
 		///	　・32bitの場合：　"32"
 		///　　・64bitの場合：　"64"
-		/// ایOSバージョンの場合
+		/// ■OSバージョンの場合
 		///　　・Windows XPの場合：　"5.1"
 		///　　・Windows 7の場合：　"6.1"
 		///　　・Windows 8の場合：　"6.3"
 		///　　・Windows 8.1の場合：　"6.3"
-		/// ایCPUの場合
+		/// ■CPUの場合
 		/// 　・クアッドコアの場合：　"4"
 		/// 　・デュアルコアの場合： "2"
 		/// 　・シングルコアの場合： "1"

@@ -105,7 +105,7 @@ namespace RalneVia.RecvMail
                     string.IsNullOrEmpty(this.SerialNo[i]) ||
                     string.IsNullOrEmpty(this.PcCode[i]))
                 {
-                    // 値がが入っていない
+                    // 値が入っていない
                     return false;
                 }
             }

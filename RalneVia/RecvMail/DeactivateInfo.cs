@@ -35,11 +35,11 @@ namespace RalneVia.RecvMail
                 {
                     // Splitting on either colon keeps only the text up to the next colon, so
                     // "Serial: AB:12" yields "AB" as the value.
-                    string[] Params = stringReader.ReadLine().Split(new char[] { ':', '：' });
-                    if (Params.Length >= 2)
+                    string[] strArray = stringReader.ReadLine().Split(new char[] { ':', '：' });
+                    if (strArray.Length >= 2)
                     {
-                        string title = Params[0].Trim();
-                        string value = Params[1].Trim();
+                        string title = strArray[0].Trim();
+                        string value = strArray[1].Trim();
                         // Titles are tested in a fixed order and the first match wins, so a title
                         // matching two tests is only counted once.
                         if (LicenseDefine.IsUserTitle(title))
@@ -80,15 +80,15 @@ namespace RalneVia.RecvMail
         /// </summary>
         public bool CheckLicenseInfo()
         {
-            int MaxIndex = GetMaxIndex();
-            int Count = MaxIndex + 1;
-            if (Product.Count != Count ||
-                SerialNo.Count != Count ||
-                DeactCode.Count != Count)
+            int maxIndex = GetMaxIndex();
+            int maxCount = maxIndex + 1;
+            if (Product.Count != maxCount ||
+                SerialNo.Count != maxCount ||
+                DeactCode.Count != maxCount)
             {
                 return false;
             }
-            for (int i = 0; i <= MaxIndex; i++)
+            for (int i = 0; i <= maxIndex; i++)
             {
                 if ((string.IsNullOrEmpty(Product[i]) || string.IsNullOrEmpty(SerialNo[i]) || string.IsNullOrEmpty(DeactCode[i])))
                 {
